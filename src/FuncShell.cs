@@ -86,10 +86,10 @@ namespace VCwin
     public static extern IntPtr LoadLibrary(String dllToLoad);
 
     [DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
-    public static extern IntPtr GetProcAddress(IntPtr hModule, String procdureName);
+    public static extern IntPtr GetProcAddress(IntPtr hModule, String procedureName);
 
     [DllImport("kernel32.dll", EntryPoint = "FreeLibrary")]
     [return: MarshalAs(UnmanagedType.Bool)]
-    public static extern bool FreeLibrary(IntPtr hModele);
+    public static extern bool FreeLibrary(IntPtr hModule);
   };
 }
